@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Runtime.InteropServices;
-using BellaTec.OptionEnums;
-using BellaTec.Structs;
+using static BellaTec.OptionEnums;
+using static BellaTec.Structs;
 using System.Reflection.Emit;
 
 namespace BellaTec

@@ -1,0 +1,17 @@
+using BellaTec;
+using Xunit;
+
+// The stand-in holds one signed-in session per process: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace FenleViaApiCSharp.Tests
+{
+    static class Session
+    {
+        public static void SignIn()
+        {
+            FenleViaAPI.stop();
+            Assert.Equal(OptionEnums.EQErr.EQERR_SECUSS, FenleViaAPI.start("username=demo,password=demo", null));
+        }
+    }
+}
