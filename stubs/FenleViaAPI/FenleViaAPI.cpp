@@ -2,7 +2,9 @@
 // neither of which can be had here. It exports the calls that FenleViaAPI makes through ApiC, with
 // the struct layouts of Struct.cs and the codes of OptionEnums.EQErr, and computes every answer from
 // the call's input and its data file, data.csv (code,indicator,date,value), in the server-list folder.
+#define getdate system_getdate  // glibc declares a getdate of its own; the export below takes the name
 #include <dlfcn.h>
+#include <algorithm>
 #include <cerrno>
 #include <cmath>
 #include <condition_variable>
@@ -15,12 +17,12 @@
 #include <map>
 #include <memory>
 #include <mutex>
-#include <regex>
 #include <set>
 #include <sstream>
 #include <string>
 #include <thread>
 #include <vector>
+#undef getdate
 
 #define EXPORT extern "C" __attribute__((visibility("default")))
 
@@ -482,4 +484,207 @@ EXPORT int releasedata(void* pEqData)
     else free_data((EQDATA*)pEqData);
     g_handed.erase(handed);
     return EQERR_SECUSS;
+}
+
+// ---- data queries
+
+EXPORT int csd(const char* codes, const char* indicators, const char* startDate, const char* endDate, const char* options, void** pEqData)
+{
+    Session session;
+    Strs c, i, dates;
+    if (!session) return EQERR_NO_LOGIN;
+    if (int err = lists(codes, indicators, c, i)) return err;
+    if (int err = days(startDate, endDate, dates)) return err;
+    return dates.empty() ? EQERR_NO_DATA : hand_out(cube(c, i, dates), pEqData);
+}
+
+EXPORT int csc(const char* codes, const char* indicators, const char* startDate, const char* endDate, const char* options, void** pEqData)
+{
+    return csd(codes, indicators, startDate, endDate, options, pEqData);
+}
+
+EXPORT int cmc(const char* codes, const char* indicators, const char* startDate, const char* endDate, const char* options, void** pEqData)
+{
+    return csd(codes, indicators, startDate, endDate, options, pEqData);
+}
+
+EXPORT int chmc(const char* codes, const char* indicators, const char* startDate, const char* endDate, const char* options, void** pEqData)
+{
+    return csd(codes, indicators, startDate, endDate, options, pEqData);
+}
+
+EXPORT int css(const char* codes, const char* indicators, const char* options, void** pEqData)
+{
+    Session session;
+    Strs c, i;
+    std::string date;
+    if (!session) return EQERR_NO_LOGIN;
+    if (int err = lists(codes, indicators, c, i)) return err;
+    if (int err = trade_date(options, date)) return err;
+    return hand_out(cube(c, i, {date}), pEqData);
+}
+
+EXPORT int csqsnapshot(const char* codes, const char* indicators, const char* options, void** pEqData)
+{
+    return css(codes, indicators, options, pEqData);
+}
+
+EXPORT int chqsnapshot(const char* blockCodes, const char* indicators, const char* options, void** pEqData)
+{
+    return css(blockCodes, indicators, options, pEqData);
+}
+
+EXPORT int edbquery(const char* edbIDs, const char* indicators, const char* options, void** pEqData)
+{
+    return css(edbIDs, indicators, options, pEqData);
+}
+
+EXPORT int cses(const char* blockCodes, const char* indicators, const char* options, void** pEqData)
+{
+    return css(blockCodes, indicators, options, pEqData);
+}
+
+EXPORT int edb(const char* edbIDs, const char* options, void** pEqData)
+{
+    Session session;
+    Strs c = split(edbIDs);
+    if (!session) return EQERR_NO_LOGIN;
+    if (c.empty()) return EQERR_INPARAM_EMPTY;
+    if (int err = check(c, {})) return err;
+    return hand_out(cube(c, held(c), record_dates(c, {})), pEqData);
+}
+
+EXPORT int sector(const char* pukeyCode, const char* tradeDate, const char* options, void** pEqData)
+{
+    Session session;
+    std::string date;
+    if (!session) return EQERR_NO_LOGIN;
+    if (trim(text(pukeyCode)).empty()) return EQERR_INPARAM_EMPTY;
+    if (int err = day_or_latest(text(tradeDate), date)) return err;
+    Strs codes = members(pukeyCode, date);
+    return codes.empty() ? EQERR_NO_DATA : hand_out(cube(codes, {"NAME"}, {date}), pEqData);
+}
+
+// The pool's codes, a sector code standing for its members at TradeDate, for which every clause
+// "[k] op number" of the conditions, joined by " and ", holds at TradeDate.
+EXPORT int cps(const char* codes, const char* indicators, const char* conditions, const char* options, void** pEqData)
+{
+    Session session;
+    Strs pool, i = split(indicators), kept;
+    std::string date, all = text(conditions);
+    if (!session) return EQERR_NO_LOGIN;
+    if (split(codes).empty() || i.empty()) return EQERR_INPARAM_EMPTY;
+    if (int err = trade_date(options, date)) return err;
+    for (const std::string& code : split(codes))
+    {
+        Strs m = members(code, date);
+        if (m.empty()) m.push_back(code);
+        pool.insert(pool.end(), m.begin(), m.end());
+    }
+    if (int err = check(pool, i)) return err;
+
+    struct Clause { size_t k; std::string op; double number; };
+    std::vector<Clause> clauses;
+    for (size_t from = 0; !trim(all).empty() && from <= all.size();)
+    {
+        size_t to = std::min(upper(all).find(" AND ", from), all.size()), k = 0;
+        std::string clause = trim(all.substr(from, to - from)), ops[] = {">=", "<=", ">", "<", "="};
+        char op[3] = "";
+        double number;
+        int used = -1;
+        sscanf(clause.c_str(), "[%zu] %2[<>=] %lf%n", &k, op, &number, &used);
+        if (used != (int)clause.size() || k < 1 || k > i.size() || std::find(std::begin(ops), std::end(ops), op) == std::end(ops)) return EQERR_PARAM_ERR;
+        clauses.push_back(Clause{k - 1, op, number});
+        from = to + 5;
+    }
+    for (const std::string& code : pool)
+    {
+        bool holds = true;
+        for (const Clause& clause : clauses)
+        {
+            std::string value = value_at(code, i[clause.k], date);
+            char* end;
+            double x = strtod(value.c_str(), &end);
+            const std::string& op = clause.op;
+            holds = holds && !value.empty() && !*end &&
+                    (op == ">" ? x > clause.number : op == ">=" ? x >= clause.number : op == "<" ? x < clause.number : op == "<=" ? x <= clause.number : x == clause.number);
+        }
+        if (holds) kept.push_back(code);
+    }
+    return hand_out(cube(kept, i, {date}), pEqData);
+}
+
+EXPORT int tradedates(const char* startDate, const char* endDate, const char* options, void** pEqData)
+{
+    Session session;
+    Strs dates;
+    if (!session) return EQERR_NO_LOGIN;
+    if (int err = days(startDate, endDate, dates)) return err;
+    return hand_out(cube({}, {}, dates), pEqData);
+}
+
+EXPORT int tradedatesnum(const char* startDate, const char* endDate, const char* options, int* num)
+{
+    Session session;
+    Strs dates;
+    if (!session) return EQERR_NO_LOGIN;
+    if (int err = days(startDate, endDate, dates)) return err;
+    *num = (int)dates.size();
+    return EQERR_SECUSS;
+}
+
+// The trading day offDay trading days from tradeDate; offDay 0 gives tradeDate, or the trading day before it.
+EXPORT int getdate(const char* tradeDate, int offDay, const char* options, void** pEqData)
+{
+    Session session;
+    long day;
+    if (!session) return EQERR_NO_LOGIN;
+    if (!parse_date(text(tradeDate), day)) return EQERR_DATE_ERR;
+    while (offDay == 0 && !trading(day)) day--;
+    for (int n = std::abs(offDay); n > 0;)
+        if (trading(day += offDay < 0 ? -1 : 1)) n--;
+    return hand_out(cube({}, {}, {civil(day)}), pEqData);
+}
+
+// A row for each date on which the data file holds a record of name, the indicators as columns.
+EXPORT int ctr(const char* ctrName, const char* indicators, const char* options, void** pEqCtrData)
+{
+    Session session;
+    Strs c, i;
+    if (!session) return EQERR_NO_LOGIN;
+    if (int err = lists(ctrName, indicators, c, i)) return err;
+    Strs dates = record_dates({c[0]}, {});
+    return hand_out(make_table(i, dates.size(), [&](size_t r, size_t k) { return value_at(c[0], i[k], dates[r]); }), pEqCtrData);
+}
+
+EXPORT int datastatistics(const char* funcname, const char* indicators, const char* options, void** pEqCtrData)
+{
+    return ctr(funcname, indicators, options, pEqCtrData);
+}
+
+// A row for each code, the indicators as columns, at TradeDate.
+static int rows(const Strs& c, const Strs& i, const char* options, void** pEqCtrData)
+{
+    std::string date;
+    if (int err = trade_date(options, date)) return err;
+    return hand_out(make_table(i, c.size(), [&](size_t r, size_t k) { return value_at(c[r], i[k], date); }), pEqCtrData);
+}
+
+EXPORT int cfc(const char* codes, const char* indicators, const char* options, void** pEqCfcData)
+{
+    Session session;
+    Strs c, i;
+    if (!session) return EQERR_NO_LOGIN;
+    if (int err = lists(codes, indicators, c, i)) return err;
+    return rows(c, i, options, pEqCfcData);
+}
+
+EXPORT int cec(const char* codes, const char* options, void** pEqCtrData)
+{
+    Session session;
+    Strs c = split(codes);
+    if (!session) return EQERR_NO_LOGIN;
+    if (c.empty()) return EQERR_INPARAM_EMPTY;
+    if (int err = check(c, {})) return err;
+    return rows(c, held(c), options, pEqCtrData);
 }

@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Runtime.InteropServices;
 using BellaTec;
 using Xunit;
 
@@ -12,6 +14,12 @@ namespace FenleViaApiCSharp.Tests
         {
             FenleViaAPI.stop();
             Assert.Equal(OptionEnums.EQErr.EQERR_SECUSS, FenleViaAPI.start("username=demo,password=demo", null));
+        }
+
+        // The strings of an EQCHARARRAY that the stand-in handed out.
+        public static string[] Strings(Structs.EQCHARARRAY array)
+        {
+            return FenleViaAPI.IntPtrToStruct<Structs.EQCHAR>(array.pCharArray, array.Size).Select(c => Marshal.PtrToStringUTF8(c.pChar)).ToArray();
         }
     }
 }
