@@ -169,12 +169,17 @@ static bool trading(long day)  // Monday to Friday; day 0, 1970-01-01, was a Thu
     return weekday != 0 && weekday != 6;
 }
 
+static int bounds(const std::string& startDate, const std::string& endDate, long& from, long& to)
+{
+    if (!parse_date(startDate, from)) return EQERR_START_DATE_ERR;
+    if (!parse_date(endDate, to)) return EQERR_END_DATE_ERR;
+    return from > to ? EQERR_START_BIGTHAN_END : EQERR_SECUSS;
+}
+
 static int days(const char* startDate, const char* endDate, Strs& dates)
 {
     long from, to;
-    if (!parse_date(text(startDate), from)) return EQERR_START_DATE_ERR;
-    if (!parse_date(text(endDate), to)) return EQERR_END_DATE_ERR;
-    if (from > to) return EQERR_START_BIGTHAN_END;
+    if (int err = bounds(text(startDate), text(endDate), from, to)) return err;
     for (long day = from; day <= to; day++)
         if (trading(day)) dates.push_back(civil(day));
     return EQERR_SECUSS;
@@ -687,4 +692,114 @@ EXPORT int cec(const char* codes, const char* options, void** pEqCtrData)
     if (c.empty()) return EQERR_INPARAM_EMPTY;
     if (int err = check(c, {})) return err;
     return rows(c, held(c), options, pEqCtrData);
+}
+
+// ---- pushed data and news
+
+// From a thread of its own, pushes codes x indicators x dates to the callback (or setcallback's), once
+// for a Type_Response, else once at once and then once a second until the subscription ends.
+static int subscribe(const Strs& codes, const Strs& indicators, const Strs& dates, int msgType, IDataCallback callback, void* pUserParam, int* nErrorID)
+{
+    if (!callback) callback = g_callback;
+    if (!callback)
+    {
+        *nErrorID = EQERR_INPARAM_EMPTY;
+        return 0;
+    }
+    int serial = ++g_serial;
+    auto sub = std::make_shared<Subscription>();
+    sub->thread = std::thread([=] {
+        std::unique_lock<std::mutex> lock(sub->mutex);
+        while (!sub->ended)
+        {
+            lock.unlock();
+            EQDATA* data = cube(codes, indicators, dates);
+            EQMSG msg{0, msgType, EQERR_SECUSS, serial, serial, data};
+            callback(&msg, pUserParam);
+            free_data(data);
+            lock.lock();
+            if (msgType == Type_Response) break;
+            sub->wake.wait_for(lock, std::chrono::seconds(1), [&] { return sub->ended; });
+        }
+    });
+    g_subs[serial] = sub;
+    *nErrorID = EQERR_SECUSS;
+    return serial;
+}
+
+EXPORT int csq(const char* codes, const char* indicators, const char* options, IDataCallback pCallback, void* pUserParam, int* nErrorID)
+{
+    Session session;
+    Strs c, i;
+    std::string date;
+    *nErrorID = !session ? EQERR_NO_LOGIN : lists(codes, indicators, c, i);
+    if (!*nErrorID) *nErrorID = trade_date(options, date);
+    return *nErrorID ? 0 : subscribe(c, i, {latest()}, Type_PartialResponse, pCallback, pUserParam, nErrorID);
+}
+
+EXPORT int chq(const char* blockCodes, const char* indicators, const char* options, IDataCallback pCallback, void* pUserParam, int* nErrorID)
+{
+    return csq(blockCodes, indicators, options, pCallback, pUserParam, nErrorID);
+}
+
+EXPORT int cnq(const char* codes, const char* content, const char* options, IDataCallback pCallback, void* pUserParam, int* nErrorID)
+{
+    return csq(codes, content, options, pCallback, pUserParam, nErrorID);
+}
+
+EXPORT int cst(const char* codes, const char* indicators, const char* startDate, const char* endDate, const char* options, IDataCallback pCallback, void* pUserParam, int* nErrorID)
+{
+    Session session;
+    Strs c, i, dates;
+    *nErrorID = !session ? EQERR_NO_LOGIN : lists(codes, indicators, c, i);
+    if (!*nErrorID) *nErrorID = days(startDate, endDate, dates);
+    if (!*nErrorID && dates.empty()) *nErrorID = EQERR_NO_DATA;
+    return *nErrorID ? 0 : subscribe(c, i, dates, Type_Response, pCallback, pUserParam, nErrorID);
+}
+
+EXPORT int csqcancel(int serialID)
+{
+    std::lock_guard<std::mutex> lock(g_mutex);
+    auto sub = g_subs.find(serialID);
+    if (sub == g_subs.end()) return EQERR_PARAM_ERR;
+    end(sub->second);
+    g_subs.erase(sub);
+    return EQERR_SECUSS;
+}
+
+EXPORT int chqcancel(int serialID) { return csqcancel(serialID); }
+
+EXPORT int cnqcancel(int serialID) { return csqcancel(serialID); }
+
+// StartToEnd: the dates from StartDate to EndDate that hold a record of the codes and contents;
+// EndCount: the last Count of them on or before EndDate.
+EXPORT int cfn(const char* codes, const char* content, int mode, const char* options, void** pEqData)
+{
+    Session session;
+    Strs c, i, dates;
+    long from = 0, to, count = 0;
+    if (!session) return EQERR_NO_LOGIN;
+    if (int err = lists(codes, content, c, i)) return err;
+    if (mode == StartToEnd)
+    {
+        if (int err = bounds(opt(options, "StartDate"), opt(options, "EndDate"), from, to)) return err;
+    }
+    else if (mode == EndCount)
+    {
+        if (!parse_date(opt(options, "EndDate"), to)) return EQERR_END_DATE_ERR;
+        if ((count = atol(opt(options, "Count").c_str())) < 1) return EQERR_PARAM_ERR;
+    }
+    else return EQERR_PARAM_ERR;
+    for (const std::string& date : record_dates(c, i))
+        if (date <= civil(to) && (mode == EndCount || date >= civil(from))) dates.push_back(date);
+    if (count && (long)dates.size() > count) dates.erase(dates.begin(), dates.end() - count);
+    return dates.empty() ? EQERR_NO_DATA : hand_out(cube(c, i, dates), pEqData);
+}
+
+// What can be asked for: every code and every indicator of the data file.
+EXPORT int cfnquery(const char* options, void** pEqData)
+{
+    Session session;
+    if (!session) return EQERR_NO_LOGIN;
+    return hand_out(cube(g_data->codes, g_data->indicators, {}), pEqData);
 }
