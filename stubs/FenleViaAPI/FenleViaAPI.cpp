@@ -803,3 +803,115 @@ EXPORT int cfnquery(const char* options, void** pEqData)
     if (!session) return EQERR_NO_LOGIN;
     return hand_out(cube(g_data->codes, g_data->indicators, {}), pEqData);
 }
+
+// ---- portfolios, kept in memory for the life of the process
+
+static Portfolio* portfolio(const char* combinCode)
+{
+    for (Portfolio& p : g_portfolios)
+        if (upper(p.code) == upper(trim(text(combinCode)))) return &p;
+    return nullptr;
+}
+
+static std::string number(const char* format, double x)
+{
+    char buf[64];
+    snprintf(buf, sizeof buf, format, x);
+    return buf;
+}
+
+EXPORT int pcreate(const char* combinCode, const char* combinName, long long initialFound, const char* remark, const char* options)
+{
+    Session session;
+    if (!session) return EQERR_NO_LOGIN;
+    if (trim(text(combinCode)).empty() || trim(text(combinName)).empty()) return EQERR_INPARAM_EMPTY;
+    if (portfolio(combinCode)) return EQERR_PARAM_ERR;
+    g_portfolios.push_back(Portfolio{trim(combinCode), trim(combinName), (double)initialFound, {}});
+    return EQERR_SECUSS;
+}
+
+// A call's orders all take effect, or none.
+EXPORT int porder(const ORDERINFO* pOrderInfo, int orderInfoSize, const char* combinCode, const char* remark, const char* options)
+{
+    Session session;
+    if (!session) return EQERR_NO_LOGIN;
+    if (!pOrderInfo || orderInfoSize < 1) return EQERR_INPARAM_EMPTY;
+    Portfolio* p = portfolio(combinCode);
+    if (!p) return EQERR_PARAM_ERR;
+    Portfolio next = *p;
+    for (const ORDERINFO* o = pOrderInfo; o < pOrderInfo + orderInfoSize; o++)
+    {
+        size_t known = index_of(g_data->codes, std::string(o->Code, strnlen(o->Code, sizeof o->Code)));
+        if (known == std::string::npos) return EQERR_CODE_INVALIED;
+        double& held = next.held[g_data->codes[known]];
+        if (o->Optype == BUY || o->Optype == PURCHASE)
+        {
+            held += o->Volume;
+            next.cash -= o->Volume * o->Price + o->Cost;
+        }
+        else if (o->Optype == SELL || o->Optype == REDEMPTION)
+        {
+            if (o->Volume > held) return EQERR_PARAM_ERR;
+            held -= o->Volume;
+            next.cash += o->Volume * o->Price - o->Cost;
+        }
+        else return EQERR_NO_SUPPORT_ORDERINFO;
+        if (held == 0) next.held.erase(g_data->codes[known]);
+    }
+    *p = next;
+    return EQERR_SECUSS;
+}
+
+EXPORT int pctransfer(const char* combinCode, const char* transferdirect, const char* date, double opCash, const char* remark, const char* options)
+{
+    Session session;
+    std::string direct = upper(trim(text(transferdirect)));
+    long day;
+    if (!session) return EQERR_NO_LOGIN;
+    Portfolio* p = portfolio(combinCode);
+    if (!p || (direct != "IN" && direct != "OUT")) return EQERR_PARAM_ERR;
+    if (!parse_date(text(date), day)) return EQERR_DATE_ERR;
+    if (direct == "OUT" && opCash > p->cash) return EQERR_PARAM_ERR;
+    p->cash += direct == "IN" ? opCash : -opCash;
+    return EQERR_SECUSS;
+}
+
+EXPORT int pquery(const char* options, void** pEqData)
+{
+    Session session;
+    Strs codes;
+    if (!session) return EQERR_NO_LOGIN;
+    if (g_portfolios.empty()) return EQERR_NO_DATA;
+    for (const Portfolio& p : g_portfolios) codes.push_back(p.code);
+    return hand_out(make_data(codes, {"NAME", "CASH"}, {latest()}, [](size_t c, size_t i, size_t) {
+                        return i == 0 ? g_portfolios[c].name : number("%.2f", g_portfolios[c].cash);
+                    }),
+                    pEqData);
+}
+
+// A code per security held; VOLUME is the amount held, any other indicator the data file's value at the latest date.
+EXPORT int preport(const char* combinCode, const char* indicator, const char* options, void** pEqData)
+{
+    Session session;
+    Strs codes, i = split(indicator);
+    if (!session) return EQERR_NO_LOGIN;
+    Portfolio* p = portfolio(combinCode);
+    if (!p) return EQERR_PARAM_ERR;
+    if (i.empty()) return EQERR_INPARAM_EMPTY;
+    if (int err = check({}, i)) return err;
+    for (const auto& held : p->held) codes.push_back(held.first);
+    return hand_out(make_data(codes, i, {latest()}, [&](size_t c, size_t k, size_t) {
+                        return upper(i[k]) == "VOLUME" ? number("%.15g", p->held[codes[c]]) : value_at(codes[c], i[k], latest());
+                    }),
+                    pEqData);
+}
+
+EXPORT int pdelete(const char* combinCode, const char* options)
+{
+    Session session;
+    if (!session) return EQERR_NO_LOGIN;
+    Portfolio* p = portfolio(combinCode);
+    if (!p) return EQERR_PARAM_ERR;
+    g_portfolios.erase(g_portfolios.begin() + (p - g_portfolios.data()));
+    return EQERR_SECUSS;
+}
