@@ -304,14 +304,31 @@ static EQVARIENT variant(const std::string& s)
 {
     EQVARIENT v{};
     size_t digits = 0, points = 0, others = 0;
-    for (size_t n = s[0] == '-'; n < s.size(); n++) isdigit((unsigned char)s[n]) ? digits++ : s[n] == '.' ? points++ : others++;
+    for (size_t n = s[0] == '-'; n < s.size(); n++)
+    {
+        if (isdigit((unsigned char)s[n])) digits++;
+        else if (s[n] == '.') points++;
+        else others++;
+    }
     errno = 0;
     long long whole = points ? 0 : strtoll(s.c_str(), nullptr, 10);
     if (s.empty()) v.Vartype = Type_Null;
     else if (others || !digits || points > 1 || errno) v = EQVARIENT{Type_AsciiString, {}, EQCHAR{copy(s), (unsigned)s.size() + 1}};
-    else if (points) v.Vartype = Type_Double, v.UnionValue.Val_Double = strtod(s.c_str(), nullptr);
-    else if (whole == (int)whole) v.Vartype = Type_Int, v.UnionValue.Val_Int = (int)whole;
-    else v.Vartype = Type_Int64, v.UnionValue.Val_Int64 = whole;
+    else if (points)
+    {
+        v.Vartype = Type_Double;
+        v.UnionValue.Val_Double = strtod(s.c_str(), nullptr);
+    }
+    else if (whole == (int)whole)
+    {
+        v.Vartype = Type_Int;
+        v.UnionValue.Val_Int = (int)whole;
+    }
+    else
+    {
+        v.Vartype = Type_Int64;
+        v.UnionValue.Val_Int64 = whole;
+    }
     return v;
 }
 
