@@ -268,6 +268,16 @@ static Strs held(const Strs& codes)
     return indicators;
 }
 
+// As lists, with every indicator that the data file holds for the codes.
+static int held_lists(const char* codes, Strs& c, Strs& i)
+{
+    c = split(codes);
+    if (c.empty()) return EQERR_INPARAM_EMPTY;
+    if (int err = check(c, {})) return err;
+    i = held(c);
+    return EQERR_SECUSS;
+}
+
 // The dates on which the data file holds a record of the codes (of the indicators, where any are given).
 static Strs record_dates(const Strs& codes, const Strs& indicators)
 {
@@ -569,11 +579,10 @@ EXPORT int cses(const char* blockCodes, const char* indicators, const char* opti
 EXPORT int edb(const char* edbIDs, const char* options, void** pEqData)
 {
     Session session;
-    Strs c = split(edbIDs);
+    Strs c, i;
     if (!session) return EQERR_NO_LOGIN;
-    if (c.empty()) return EQERR_INPARAM_EMPTY;
-    if (int err = check(c, {})) return err;
-    return hand_out(cube(c, held(c), record_dates(c, {})), pEqData);
+    if (int err = held_lists(edbIDs, c, i)) return err;
+    return hand_out(cube(c, i, record_dates(c, {})), pEqData);
 }
 
 EXPORT int sector(const char* pukeyCode, const char* tradeDate, const char* options, void** pEqData)
@@ -704,11 +713,10 @@ EXPORT int cfc(const char* codes, const char* indicators, const char* options, v
 EXPORT int cec(const char* codes, const char* options, void** pEqCtrData)
 {
     Session session;
-    Strs c = split(codes);
+    Strs c, i;
     if (!session) return EQERR_NO_LOGIN;
-    if (c.empty()) return EQERR_INPARAM_EMPTY;
-    if (int err = check(c, {})) return err;
-    return rows(c, held(c), options, pEqCtrData);
+    if (int err = held_lists(codes, c, i)) return err;
+    return rows(c, i, options, pEqCtrData);
 }
 
 // ---- pushed data and news
