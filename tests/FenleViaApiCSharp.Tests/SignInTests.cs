@@ -22,6 +22,11 @@ namespace FenleViaApiCSharp.Tests
             Assert.Equal(EQErr.EQERR_SECUSS, FenleViaAPI.start("username=other,password=secret,ForceLogin=1", null));
             Assert.Equal(EQErr.EQERR_SECUSS, FenleViaAPI.stop());
             Assert.Equal(EQErr.EQERR_NO_LOGIN, FenleViaAPI.stop());
+
+            // An option is told by its key: a password that holds the word username is still the password.
+            Assert.Equal(EQErr.EQERR_SECUSS, FenleViaAPI.start("username=alice,password=myusername", lines.Add));
+            Assert.Equal("start: signed in as alice", lines[^1]);
+            FenleViaAPI.stop();
         }
 
         [Fact]

@@ -24,12 +24,12 @@ namespace BellaTec
                     {
                         foreach (string strTemp in arOption)
                         {
-                            if (strTemp.ToLower().Contains("username"))
+                            if (strTemp.Trim().ToLower().StartsWith("username"))
                             {
                                 int idx1 = strTemp.IndexOf("=");
                                 strUserName = strTemp.Substring(idx1 + 1);
                             }
-                            else if (strTemp.ToLower().Contains("password"))
+                            else if (strTemp.Trim().ToLower().StartsWith("password"))
                             {
                                 int idx1 = strTemp.IndexOf("=");
                                 strPassWord = strTemp.Substring(idx1 + 1);
@@ -59,7 +59,9 @@ namespace BellaTec
                     Marshal.StructureToPtr(info, loginInfo, false);
                 }
 
-                return ApiC.start(loginInfo, "LANGUAGEVERSION=1300," + elseOptions, pLogCallback);
+                EQErr err = ApiC.start(loginInfo, "LANGUAGEVERSION=1300," + elseOptions, pLogCallback);
+                Marshal.FreeHGlobal(loginInfo);
+                return err;
             }
             catch { }
             return EQErr.EQERR_BASE;
