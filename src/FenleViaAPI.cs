@@ -4,7 +4,6 @@ using System.Text;
 using System.Runtime.InteropServices;
 using static BellaTec.OptionEnums;
 using static BellaTec.Structs;
-using System.Reflection.Emit;
 
 namespace BellaTec
 {
@@ -514,7 +513,7 @@ namespace BellaTec
                             string strDate = Encoding.Default.GetString(DateBytes);
 
                             Type vType = null;
-                            object objValue = ConvertEqvalueToObject(eQDATA.Operator((uint)0, (uint)0, (uint)i), out vType);
+                            object objValue = ConvertEqvalueToObject(eQDATA.Operator(0, 0, (uint)i), out vType);
 
                             brileNia.DataArray[i, 0, 0] = new BrileNia.ElementData(BrileNia.ReturnFlag.SUCCESS, "交易日", "", "", strDate, vType);
 
@@ -626,7 +625,7 @@ namespace BellaTec
 
                                     object objValue = "";
                                     Type vType = typeof(string);
-                                    IntPtr eqValPrt = eQDATA.Operator((uint)i, (uint)j, (uint)0);
+                                    IntPtr eqValPrt = eQDATA.Operator((uint)i, (uint)j, 0);
                                     if (eqValPrt != IntPtr.Zero)
                                         objValue = ConvertEqvalueToObject(eqValPrt, out vType);
 
@@ -1543,7 +1542,7 @@ namespace BellaTec
 
                                     object objValue = "";
                                     Type vType = typeof(string);
-                                    IntPtr eqValPrt = eQDATA.Operator((uint)i, (uint)j, (uint)0);
+                                    IntPtr eqValPrt = eQDATA.Operator((uint)i, (uint)j, 0);
                                     if (eqValPrt != IntPtr.Zero)
                                         objValue = ConvertEqvalueToObject(eqValPrt, out vType);
 
@@ -1827,11 +1826,11 @@ namespace BellaTec
             try
             {
                 List<T> list = new List<T>();
-                for (int i = 0; (long)i < (long)((ulong)count); i++)
+                for (int i = 0; i < count; i++)
                 {
-                    T item = (T)((object)Marshal.PtrToStructure(ptr, typeof(T)));
+                    T item = (T)Marshal.PtrToStructure(ptr, typeof(T));
                     list.Add(item);
-                    ptr = new IntPtr(ptr.ToInt64() + (long)Marshal.SizeOf(typeof(T)));
+                    ptr = new IntPtr(ptr.ToInt64() + Marshal.SizeOf(typeof(T)));
                 }
                 return list;
             }
@@ -1855,43 +1854,43 @@ namespace BellaTec
                         break;
                     case EQVarType.Type_Char:
 
-                        value = (string.Format("{0}", eQVARIENT.UnionValue.Val_Char));
+                        value = string.Format("{0}", eQVARIENT.UnionValue.Val_Char);
                         break;
                     case EQVarType.Type_Bool:
 
-                        value = (string.Format("{0}", eQVARIENT.UnionValue.Val_Bool ? "true" : "false"));
+                        value = eQVARIENT.UnionValue.Val_Bool ? "true" : "false";
                         break;
                     case EQVarType.Type_Int:
 
-                        value = (string.Format("{0}", eQVARIENT.UnionValue.Val_Int));
+                        value = string.Format("{0}", eQVARIENT.UnionValue.Val_Int);
                         break;
                     case EQVarType.Type_Uint:
 
-                        value = (string.Format("{0}", eQVARIENT.UnionValue.Val_Uint));
+                        value = string.Format("{0}", eQVARIENT.UnionValue.Val_Uint);
                         break;
                     case EQVarType.Type_Int64:
 
-                        value = (string.Format("{0}", eQVARIENT.UnionValue.Val_Int64));
+                        value = string.Format("{0}", eQVARIENT.UnionValue.Val_Int64);
                         break;
                     case EQVarType.Type_Uint64:
 
-                        value = (string.Format("{0}", eQVARIENT.UnionValue.Val_Uint64));
+                        value = string.Format("{0}", eQVARIENT.UnionValue.Val_Uint64);
                         break;
                     case EQVarType.Type_Float:
 
-                        value = (string.Format("{0}", eQVARIENT.UnionValue.Val_Float));
+                        value = string.Format("{0}", eQVARIENT.UnionValue.Val_Float);
                         break;
                     case EQVarType.Type_Double:
 
-                        value = (string.Format("{0}", eQVARIENT.UnionValue.Val_Double));
+                        value = string.Format("{0}", eQVARIENT.UnionValue.Val_Double);
                         break;
                     case EQVarType.Type_Short:
 
-                        value = (string.Format("{0}", eQVARIENT.UnionValue.Val_Short));
+                        value = string.Format("{0}", eQVARIENT.UnionValue.Val_Short);
                         break;
                     case EQVarType.Type_Ushort:
 
-                        value = (string.Format("{0}", eQVARIENT.UnionValue.Val_Ushort));
+                        value = string.Format("{0}", eQVARIENT.UnionValue.Val_Ushort);
                         break;
                     case EQVarType.Type_AsciiString:
 
@@ -1904,7 +1903,7 @@ namespace BellaTec
                         }
                         else
                         {
-                            value = ("--");
+                            value = "--";
                         }
                         break;
                     case EQVarType.Type_UnicodeString:
@@ -1919,7 +1918,7 @@ namespace BellaTec
                         }
                         else
                         {
-                            value = ("--");
+                            value = "--";
                         }
                         break;
                 }
@@ -1945,43 +1944,43 @@ namespace BellaTec
                         break;
                     case EQVarType.Type_Char:
                         ValueType = typeof(char);
-                        value = (eQVARIENT.UnionValue.Val_Char);
+                        value = eQVARIENT.UnionValue.Val_Char;
                         break;
                     case EQVarType.Type_Bool:
                         ValueType = typeof(bool);
-                        value = (eQVARIENT.UnionValue.Val_Bool);
+                        value = eQVARIENT.UnionValue.Val_Bool;
                         break;
                     case EQVarType.Type_Int:
                         ValueType = typeof(int);
-                        value = (eQVARIENT.UnionValue.Val_Int);
+                        value = eQVARIENT.UnionValue.Val_Int;
                         break;
                     case EQVarType.Type_Uint:
                         ValueType = typeof(uint);
-                        value = (eQVARIENT.UnionValue.Val_Uint);
+                        value = eQVARIENT.UnionValue.Val_Uint;
                         break;
                     case EQVarType.Type_Int64:
                         ValueType = typeof(long);
-                        value = (eQVARIENT.UnionValue.Val_Int64);
+                        value = eQVARIENT.UnionValue.Val_Int64;
                         break;
                     case EQVarType.Type_Uint64:
                         ValueType = typeof(ulong);
-                        value = (eQVARIENT.UnionValue.Val_Uint64);
+                        value = eQVARIENT.UnionValue.Val_Uint64;
                         break;
                     case EQVarType.Type_Float:
                         ValueType = typeof(float);
-                        value = (eQVARIENT.UnionValue.Val_Float);
+                        value = eQVARIENT.UnionValue.Val_Float;
                         break;
                     case EQVarType.Type_Double:
                         ValueType = typeof(double);
-                        value = (eQVARIENT.UnionValue.Val_Double);
+                        value = eQVARIENT.UnionValue.Val_Double;
                         break;
                     case EQVarType.Type_Short:
                         ValueType = typeof(short);
-                        value = (eQVARIENT.UnionValue.Val_Short);
+                        value = eQVARIENT.UnionValue.Val_Short;
                         break;
                     case EQVarType.Type_Ushort:
                         ValueType = typeof(ushort);
-                        value = (eQVARIENT.UnionValue.Val_Ushort);
+                        value = eQVARIENT.UnionValue.Val_Ushort;
                         break;
                     case EQVarType.Type_AsciiString:
                         string strValue = "--";
@@ -1992,7 +1991,7 @@ namespace BellaTec
                             Marshal.Copy(eQVARIENT.Eqchar.pChar, ValueBytes, 0, nValueSize);
                             strValue = Encoding.Default.GetString(ValueBytes);
                         }
-                        value = (strValue);
+                        value = strValue;
                         break;
                     case EQVarType.Type_UnicodeString:
                         string strValue1 = "--";
@@ -2003,7 +2002,7 @@ namespace BellaTec
                             Marshal.Copy(eQVARIENT.Eqchar.pChar, ValueBytes, 0, nValueSize);
                             strValue1 = Encoding.Unicode.GetString(ValueBytes);
                         }
-                        value = (strValue1);
+                        value = strValue1;
                         break;
                     default:
                         value = "";
