@@ -123,8 +123,7 @@ namespace BellaTec
                                     Marshal.Copy(DateArray[k].pChar, DateBytes, 0, (int)DateArray[k].Size - 1);
                                     string strDate = Encoding.Default.GetString(DateBytes);
 
-                                    Type vType = null;
-                                    object objValue = ConvertEqvalueToObject(eQDATA.Operator((uint)i, (uint)j, (uint)k), out vType);
+                                    object objValue = ConvertEqvalueToObject(eQDATA.Operator((uint)i, (uint)j, (uint)k), out Type vType);
 
                                     brileNia.DataArray[i, j, k] = new BrileNia.ElementData(BrileNia.ReturnFlag.SUCCESS, strCode, strIndicator, strDate, objValue, vType);
 
@@ -205,8 +204,7 @@ namespace BellaTec
                                         Marshal.Copy(DateArray[k].pChar, DateBytes, 0, (int)DateArray[k].Size - 1);
                                         string strDate = Encoding.Default.GetString(DateBytes);
 
-                                        Type vType = null;
-                                        object objValue = ConvertEqvalueToObject(eQDATA.Operator((uint)i, (uint)j, (uint)k), out vType);
+                                        object objValue = ConvertEqvalueToObject(eQDATA.Operator((uint)i, (uint)j, (uint)k), out Type vType);
 
                                         brileNia.DataArray[i, j, k] = new BrileNia.ElementData(BrileNia.ReturnFlag.SUCCESS, strCode, strIndicator, strDate, objValue, vType);
 
@@ -296,8 +294,7 @@ namespace BellaTec
                                         Marshal.Copy(DateArray[k].pChar, DateBytes, 0, (int)DateArray[k].Size - 1);
                                         string strDate = Encoding.Default.GetString(DateBytes);
 
-                                        Type vType = null;
-                                        object objValue = ConvertEqvalueToObject(eQDATA.Operator((uint)i, (uint)j, (uint)k), out vType);
+                                        object objValue = ConvertEqvalueToObject(eQDATA.Operator((uint)i, (uint)j, (uint)k), out Type vType);
 
                                         brileNia.DataArray[i, j, k] = new BrileNia.ElementData(BrileNia.ReturnFlag.SUCCESS, strCode, strIndicator, strDate, objValue, vType);
 
@@ -443,8 +440,7 @@ namespace BellaTec
                                     Marshal.Copy(DateArray[k].pChar, DateBytes, 0, (int)DateArray[k].Size - 1);
                                     string strDate = Encoding.Default.GetString(DateBytes);
 
-                                    Type vType = null;
-                                    object objValue = ConvertEqvalueToObject(eQDATA.Operator((uint)i, (uint)j, (uint)k), out vType);
+                                    object objValue = ConvertEqvalueToObject(eQDATA.Operator((uint)i, (uint)j, (uint)k), out Type vType);
 
                                     brileNia.DataArray[i, j, k] = new BrileNia.ElementData(BrileNia.ReturnFlag.SUCCESS, strCode, strIndicator, strDate, objValue, vType);
 
@@ -512,8 +508,7 @@ namespace BellaTec
                             Marshal.Copy(DateArray[i].pChar, DateBytes, 0, (int)DateArray[i].Size - 1);
                             string strDate = Encoding.Default.GetString(DateBytes);
 
-                            Type vType = null;
-                            object objValue = ConvertEqvalueToObject(eQDATA.Operator(0, 0, (uint)i), out vType);
+                            object objValue = ConvertEqvalueToObject(eQDATA.Operator(0, 0, (uint)i), out Type vType);
 
                             brileNia.DataArray[i, 0, 0] = new BrileNia.ElementData(BrileNia.ReturnFlag.SUCCESS, "交易日", "", "", strDate, vType);
 
@@ -584,8 +579,7 @@ namespace BellaTec
             }
             try
             {
-                EQErr nErrorID = EQErr.EQERR_BASE;
-                return ApiC.csq(codes, indicators, options, callbackCsq, new IntPtr(), out nErrorID);
+                return ApiC.csq(codes, indicators, options, callbackCsq, IntPtr.Zero, out _);
             }
             catch { }
             return -1;
@@ -698,8 +692,7 @@ namespace BellaTec
                                     Marshal.Copy(DateArray[k].pChar, DateBytes, 0, (int)DateArray[k].Size - 1);
                                     string strDate = Encoding.Default.GetString(DateBytes);
 
-                                    Type vType = null;
-                                    object objValue = ConvertEqvalueToObject(eQDATA.Operator((uint)i, (uint)j, (uint)k), out vType);
+                                    object objValue = ConvertEqvalueToObject(eQDATA.Operator((uint)i, (uint)j, (uint)k), out Type vType);
 
                                     brileNia.DataArray[i, j, k] = new BrileNia.ElementData(BrileNia.ReturnFlag.SUCCESS, strCode, strIndicator, strDate, objValue, vType);
 
@@ -771,8 +764,7 @@ namespace BellaTec
             }
             try
             {
-                EQErr nErrorID = EQErr.EQERR_BASE;
-                return ApiC.cst(codes, indicators, startDate, endDate, options, callbackCst, new IntPtr(), out nErrorID);
+                return ApiC.cst(codes, indicators, startDate, endDate, options, callbackCst, IntPtr.Zero, out _);
             }
             catch { }
             return -1;
@@ -871,8 +863,7 @@ namespace BellaTec
 
                                 for (int i = 0; i < eQCtrData.Row; i++)
                                 {
-                                    Type vType = null;
-                                    object objValue = ConvertEqvalueToObject(eQCtrData.Operator((uint)i, (uint)j), out vType);
+                                    object objValue = ConvertEqvalueToObject(eQCtrData.Operator((uint)i, (uint)j), out Type vType);
 
                                     brileNia.DataArray[j, i, 0] = new BrileNia.ElementData(BrileNia.ReturnFlag.SUCCESS, name, strIndicator, "", objValue, vType);
 
@@ -944,8 +935,7 @@ namespace BellaTec
 
                                 for (int i = 0; i < eQCtrData.Row; i++)
                                 {
-                                    Type vType = null;
-                                    object objValue = ConvertEqvalueToObject(eQCtrData.Operator((uint)i, (uint)j), out vType);
+                                    object objValue = ConvertEqvalueToObject(eQCtrData.Operator((uint)i, (uint)j), out Type vType);
 
                                     brileNia.DataArray[j, i, 0] = new BrileNia.ElementData(BrileNia.ReturnFlag.SUCCESS, codes, strIndicator, "", objValue, vType);
 
@@ -1017,8 +1007,7 @@ namespace BellaTec
 
                                 for (int i = 0; i < eQCtrData.Row; i++)
                                 {
-                                    Type vType = null;
-                                    object objValue = ConvertEqvalueToObject(eQCtrData.Operator((uint)i, (uint)j), out vType);
+                                    object objValue = ConvertEqvalueToObject(eQCtrData.Operator((uint)i, (uint)j), out Type vType);
 
                                     brileNia.DataArray[j, i, 0] = new BrileNia.ElementData(BrileNia.ReturnFlag.SUCCESS, codes, strIndicator, "", objValue, vType);
 
@@ -1100,8 +1089,7 @@ namespace BellaTec
                                     Marshal.Copy(DateArray[k].pChar, DateBytes, 0, (int)DateArray[k].Size - 1);
                                     string strDate = Encoding.Default.GetString(DateBytes);
 
-                                    Type vType = null;
-                                    object objValue = ConvertEqvalueToObject(eQDATA.Operator((uint)i, (uint)j, (uint)k), out vType);
+                                    object objValue = ConvertEqvalueToObject(eQDATA.Operator((uint)i, (uint)j, (uint)k), out Type vType);
 
                                     brileNia.DataArray[i, j, k] = new BrileNia.ElementData(BrileNia.ReturnFlag.SUCCESS, strCode, strIndicator, strDate, objValue, vType);
 
@@ -1182,8 +1170,7 @@ namespace BellaTec
                                     Marshal.Copy(DateArray[k].pChar, DateBytes, 0, (int)DateArray[k].Size - 1);
                                     string strDate = Encoding.Default.GetString(DateBytes);
 
-                                    Type vType = null;
-                                    object objValue = ConvertEqvalueToObject(eQDATA.Operator((uint)i, (uint)j, (uint)k), out vType);
+                                    object objValue = ConvertEqvalueToObject(eQDATA.Operator((uint)i, (uint)j, (uint)k), out Type vType);
 
                                     brileNia.DataArray[i, j, k] = new BrileNia.ElementData(BrileNia.ReturnFlag.SUCCESS, strCode, strIndicator, strDate, objValue, vType);
 
@@ -1438,8 +1425,7 @@ namespace BellaTec
                                         Marshal.Copy(DateArray[k].pChar, DateBytes, 0, (int)DateArray[k].Size - 1);
                                         string strDate = Encoding.Default.GetString(DateBytes);
 
-                                        Type vType = null;
-                                        object objValue = ConvertEqvalueToObject(eQDATA.Operator((uint)i, (uint)j, (uint)k), out vType);
+                                        object objValue = ConvertEqvalueToObject(eQDATA.Operator((uint)i, (uint)j, (uint)k), out Type vType);
 
                                         brileNia.DataArray[i, j, k] = new BrileNia.ElementData(BrileNia.ReturnFlag.SUCCESS, strCode, strIndicator, strDate, objValue, vType);
 
@@ -1501,8 +1487,7 @@ namespace BellaTec
             }
             try
             {
-                EQErr nErrorID = EQErr.EQERR_BASE;
-                return ApiC.chq(codes, indicators, options, callbackChq, new IntPtr(), out nErrorID);
+                return ApiC.chq(codes, indicators, options, callbackChq, IntPtr.Zero, out _);
             }
             catch { }
             return -1;
@@ -1606,8 +1591,7 @@ namespace BellaTec
 
                                 for (int i = 0; i < eQCtrData.Row; i++)
                                 {
-                                    Type vType = null;
-                                    object objValue = ConvertEqvalueToObject(eQCtrData.Operator((uint)i, (uint)j), out vType);
+                                    object objValue = ConvertEqvalueToObject(eQCtrData.Operator((uint)i, (uint)j), out Type vType);
 
                                     brileNia.DataArray[j, i, 0] = new BrileNia.ElementData(BrileNia.ReturnFlag.SUCCESS, funcname, strIndicator, "", objValue, vType);
 
@@ -1983,26 +1967,24 @@ namespace BellaTec
                         value = eQVARIENT.UnionValue.Val_Ushort;
                         break;
                     case EQVarType.Type_AsciiString:
-                        string strValue = "--";
+                        value = "--";
                         if (eQVARIENT.Eqchar.Size > 0)
                         {
                             int nValueSize = (int)eQVARIENT.Eqchar.Size - 1;
                             byte[] ValueBytes = new byte[nValueSize];
                             Marshal.Copy(eQVARIENT.Eqchar.pChar, ValueBytes, 0, nValueSize);
-                            strValue = Encoding.Default.GetString(ValueBytes);
+                            value = Encoding.Default.GetString(ValueBytes);
                         }
-                        value = strValue;
                         break;
                     case EQVarType.Type_UnicodeString:
-                        string strValue1 = "--";
+                        value = "--";
                         if (eQVARIENT.Eqchar.Size > 0)
                         {
                             int nValueSize = (int)eQVARIENT.Eqchar.Size - 1;
                             byte[] ValueBytes = new byte[nValueSize];
                             Marshal.Copy(eQVARIENT.Eqchar.pChar, ValueBytes, 0, nValueSize);
-                            strValue1 = Encoding.Unicode.GetString(ValueBytes);
+                            value = Encoding.Unicode.GetString(ValueBytes);
                         }
-                        value = strValue1;
                         break;
                     default:
                         value = "";
