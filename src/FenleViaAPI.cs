@@ -21,21 +21,21 @@ namespace BellaTec
                     string[] arOption = options.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                     if (arOption != null)
                     {
-                        foreach (string strTemp in arOption)
+                        foreach (string strOption in arOption)
                         {
-                            if (strTemp.Trim().ToLower().StartsWith("username"))
+                            if (strOption.Trim().ToLower().StartsWith("username"))
                             {
-                                int idx1 = strTemp.IndexOf("=");
-                                strUserName = strTemp.Substring(idx1 + 1);
+                                int idx = strOption.IndexOf("=");
+                                strUserName = strOption.Substring(idx + 1);
                             }
-                            else if (strTemp.Trim().ToLower().StartsWith("password"))
+                            else if (strOption.Trim().ToLower().StartsWith("password"))
                             {
-                                int idx1 = strTemp.IndexOf("=");
-                                strPassWord = strTemp.Substring(idx1 + 1);
+                                int idx = strOption.IndexOf("=");
+                                strPassWord = strOption.Substring(idx + 1);
                             }
                             else
                             {
-                                elseOptions = elseOptions + "," + strTemp;
+                                elseOptions = elseOptions + "," + strOption;
                             }
                         }
                         if (elseOptions.StartsWith(","))
@@ -587,7 +587,7 @@ namespace BellaTec
 
         public static List<BrileNia> ListBrileNiaCsq = new List<BrileNia>();
         static object objLockCsq = new object();
-        private static void CallbackCsq(IntPtr pMsg, IntPtr pfnCallback)
+        private static void CallbackCsq(IntPtr pMsg, IntPtr pUserParam)
         {
             lock (objLockCsq)
             {
@@ -619,9 +619,9 @@ namespace BellaTec
 
                                     object objValue = "";
                                     Type vType = typeof(string);
-                                    IntPtr eqValPrt = eQDATA.Operator((uint)i, (uint)j, 0);
-                                    if (eqValPrt != IntPtr.Zero)
-                                        objValue = ConvertEqvalueToObject(eqValPrt, out vType);
+                                    IntPtr eqValPtr = eQDATA.Operator((uint)i, (uint)j, 0);
+                                    if (eqValPtr != IntPtr.Zero)
+                                        objValue = ConvertEqvalueToObject(eqValPtr, out vType);
 
                                     brileNia.DataArray[i, j, 0] = new BrileNia.ElementData(BrileNia.ReturnFlag.SUCCESS, strCode, strIndicator, "", objValue, vType);
                                 }
@@ -772,7 +772,7 @@ namespace BellaTec
 
         public static List<BrileNia> ListBrileNiaCst = new List<BrileNia>();
         static object objLockCst = new object();
-        private static void CallbackCst(IntPtr pMsg, IntPtr pfnCallback)
+        private static void CallbackCst(IntPtr pMsg, IntPtr pUserParam)
         {
             lock (objLockCst)
             {
@@ -810,9 +810,9 @@ namespace BellaTec
 
                                         object objValue = "";
                                         Type vType = typeof(string);
-                                        IntPtr eqValPrt = eQDATA.Operator((uint)i, (uint)j, (uint)k);
-                                        if (eqValPrt != IntPtr.Zero)
-                                            objValue = ConvertEqvalueToObject(eqValPrt, out vType);
+                                        IntPtr eqValPtr = eQDATA.Operator((uint)i, (uint)j, (uint)k);
+                                        if (eqValPtr != IntPtr.Zero)
+                                            objValue = ConvertEqvalueToObject(eqValPtr, out vType);
                                         brileNia.DataArray[i, j, k] = new BrileNia.ElementData(BrileNia.ReturnFlag.SUCCESS, strCode, strIndicator, strDate, objValue, vType);
                                     }
                                 }
@@ -1041,12 +1041,12 @@ namespace BellaTec
             return brileNia;
         }
 
-        public static EQErr cec(string codes, string options, out IntPtr pEqCfcData)
+        public static EQErr cec(string codes, string options, out IntPtr pEqCtrData)
         {
-            pEqCfcData = IntPtr.Zero;
+            pEqCtrData = IntPtr.Zero;
             try
             {
-                return ApiC.cec(codes, options, out pEqCfcData);
+                return ApiC.cec(codes, options, out pEqCtrData);
             }
             catch { }
             return EQErr.EQERR_BASE;
@@ -1495,7 +1495,7 @@ namespace BellaTec
 
         public static List<BrileNia> ListBrileNiaChq = new List<BrileNia>();
         static object objLockChq = new object();
-        private static void CallbackChq(IntPtr pMsg, IntPtr pfnCallback)
+        private static void CallbackChq(IntPtr pMsg, IntPtr pUserParam)
         {
             lock (objLockChq)
             {
@@ -1527,9 +1527,9 @@ namespace BellaTec
 
                                     object objValue = "";
                                     Type vType = typeof(string);
-                                    IntPtr eqValPrt = eQDATA.Operator((uint)i, (uint)j, 0);
-                                    if (eqValPrt != IntPtr.Zero)
-                                        objValue = ConvertEqvalueToObject(eqValPrt, out vType);
+                                    IntPtr eqValPtr = eQDATA.Operator((uint)i, (uint)j, 0);
+                                    if (eqValPtr != IntPtr.Zero)
+                                        objValue = ConvertEqvalueToObject(eqValPtr, out vType);
 
                                     brileNia.DataArray[i, j, 0] = new BrileNia.ElementData(BrileNia.ReturnFlag.SUCCESS, strCode, strIndicator, "", objValue, vType);
 

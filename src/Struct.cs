@@ -169,8 +169,8 @@ namespace BellaTec
                 }
                 if (idxCode < CodeArray.Size && idxIndicator < IndicatorArray.Size && idxDate < DateArray.Size)
                 {
-                    long uSize = CodeArray.Size * IndicatorArray.Size * (long)idxDate + (long)(IndicatorArray.Size * idxCode) + (long)idxIndicator;
-                    return new System.IntPtr(ValueArray.pEQVarient.ToInt64() + uSize * Marshal.SizeOf(typeof(EQVARIENT)));
+                    long index = CodeArray.Size * IndicatorArray.Size * (long)idxDate + (long)(IndicatorArray.Size * idxCode) + (long)idxIndicator;
+                    return new System.IntPtr(ValueArray.pEQVarient.ToInt64() + index * Marshal.SizeOf(typeof(EQVARIENT)));
                 }
                 return IntPtr.Zero;
             }
@@ -238,8 +238,8 @@ namespace BellaTec
                 }
                 if (idxRow < Row && idxColumn < Column)
                 {
-                    long uSize = Column * idxRow + idxColumn;
-                    return new System.IntPtr(ValueArray.pEQVarient.ToInt64() + uSize * Marshal.SizeOf(typeof(EQVARIENT)));
+                    long index = Column * idxRow + idxColumn;
+                    return new System.IntPtr(ValueArray.pEQVarient.ToInt64() + index * Marshal.SizeOf(typeof(EQVARIENT)));
                 }
                 return IntPtr.Zero;
             }
